@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+
+namespace NorroRix.UserControls
+{
+   public enum TextBoxType
+   {
+      IPAddress,
+      RegularExpression
+   }
+}
