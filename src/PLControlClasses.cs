@@ -461,7 +461,7 @@ namespace NorroRix.UserControls
                             comparisonResult = -comparisonResult;
                         }
 
-                        if (comparisonResult >= 0)
+                        if (comparisonResult > 0)
                         { 
                             bIsSorted = false;
                             break;
@@ -662,7 +662,7 @@ namespace NorroRix.UserControls
 
         private bool PLTextBoxFocusLeave(EventArgs e)
         {
-            if (!this._ReturnFocusIfInvalid)
+            if (!this.ReturnFocusIfInvalid)
                 return true;
 
             if (!this.IsValid)
