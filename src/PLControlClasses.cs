@@ -533,6 +533,8 @@ namespace NorroRix.UserControls
                     return 0;
                 }
             });
+
+            this.OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
         }
 
         protected override void RemoveSortCore()

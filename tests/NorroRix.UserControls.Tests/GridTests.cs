@@ -108,7 +108,8 @@ namespace NorroRix.UserControls.Tests
         {
             PLSortedBindingList<Fruit> list = Fruits();
             DataGridView grid = new DataGridView { Dock = DockStyle.Fill, DataSource = list };
-            using (Ui.Show(grid))
+            ListBox box = new ListBox { Dock = DockStyle.Right, DataSource = list, DisplayMember = "Qty" };
+            using (Ui.Show(grid, box))
             {
                 Rectangle header = grid.GetCellDisplayRectangle(grid.Columns["Qty"].Index, -1, false);
                 int lParam = ((header.Y + header.Height / 2) << 16) | (header.X + header.Width / 2);
@@ -117,6 +118,7 @@ namespace NorroRix.UserControls.Tests
 
                 IBindingList bindingList = list;
                 Assert.Equal(new[] { 1, 2, 3, 4, 5 }, list.Select(f => f.Qty));
+                Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Enumerable.Range(0, box.Items.Count).Select(i => box.GetItemText(box.Items[i])));
                 Assert.Equal("Qty", bindingList.SortProperty.Name);
                 Assert.True(bindingList.IsSorted);
 
