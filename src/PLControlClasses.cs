@@ -445,7 +445,7 @@ namespace NorroRix.UserControls
                         int comparisonResult;
                         if (value1 == null)
                         {
-                            comparisonResult = -1;
+                            comparisonResult = value2 == null ? 0 : -1;
                         }
                         else if (value2 == null)
                         {
@@ -511,7 +511,7 @@ namespace NorroRix.UserControls
                     int result;
                     if (value1 == null)
                     {
-                        result = -1;
+                        result = value2 == null ? 0 : -1;
                     }
                     else if (value2 == null)
                     {

@@ -150,6 +150,15 @@ namespace NorroRix.UserControls.Tests
 
             list[1].Name = "zebra";
             Assert.False(bindingList.IsSorted);
+
+            IBindingList unnamed = new PLSortedBindingList<Fruit>();
+            for (int i = 0; i < 20; i++)
+            {
+                unnamed.Add(new Fruit { Qty = i });
+            }
+            unnamed.ApplySort(name, ListSortDirection.Ascending);
+            unnamed.ApplySort(name, ListSortDirection.Descending);
+            Assert.True(unnamed.IsSorted);
         }
     }
 }
