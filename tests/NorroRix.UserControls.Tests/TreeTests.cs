@@ -146,6 +146,18 @@ namespace NorroRix.UserControls.Tests
             TreeNode z1 = to.FindNode("W/B2/Z/Z1", "/");
             Assert.False(to.MoveNodeToAnotherTree(from, z1.Parent, false, n => n != z1));
             Assert.Same(z1, to.FindNode("W/B2/Z/Z1", "/"));
+
+            TreeView shownFrom = new TreeView { Dock = DockStyle.Left };
+            TreeView shownTo = new TreeView { Dock = DockStyle.Right };
+            TreeNode y = Add(Add(shownFrom.Nodes, "W").Nodes, "Y");
+            Add(y.Nodes, "Y1");
+            Add(Add(shownTo.Nodes, "W").Nodes, "C");
+            using (Ui.Show(shownFrom, shownTo))
+            {
+                y.Parent.Expand();
+                Assert.True(shownFrom.MoveNodeToAnotherTree(shownTo, y, true, n => true));
+                Assert.True(shownTo.FindNode("W/Y", "/").IsVisible);
+            }
         }
     }
 }

@@ -174,6 +174,7 @@ namespace NorroRix.UserControls
 			TreeNode tnCopyCurr = tncTo.InsertNodeAlphabetically(tn.Text, tn.Name, tn.Tag);
 
 			bool success = true;
+			bool bWasVisible = tn.IsVisible;
 
 			Stack<TreeNode> nodeChildStack = new Stack<TreeNode>();
 
@@ -192,7 +193,7 @@ namespace NorroRix.UserControls
 				}	
 			}
 
-			if (bCheckForExpanded && tn.IsVisible)
+			if (bCheckForExpanded && bWasVisible)
 			{
                 tnCopyCurr.ForceVisible();
 			}
