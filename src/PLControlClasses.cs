@@ -288,7 +288,7 @@ namespace NorroRix.UserControls
                 return true;
 
             decimal CurrValue = base.Value;
-            decimal PrevValue = this.Minimum - (decimal)1;
+            decimal PrevValue = this.Minimum - 1;
 
             if (this.Hexadecimal)
             {
@@ -298,13 +298,13 @@ namespace NorroRix.UserControls
                 {
                     retVal = (int)this.Minimum - 1;
                 }
-                PrevValue = (decimal)retVal;
+                PrevValue = retVal;
             }
             else
             {
                 if (!decimal.TryParse(this._PrevStringVal, out PrevValue))
                 {
-                    PrevValue = this.Minimum - (decimal)1;
+                    PrevValue = this.Minimum - 1;
                 }
             }
 
@@ -707,13 +707,13 @@ namespace NorroRix.UserControls
                                     return true;
                                 }
 
-                                System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(this.RegularExpressionString);
-                                return r.Match(this.Text).Success;
+                                System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(this.RegularExpressionString);
+                                return regex.Match(this.Text).Success;
                             }
                         default:
                             {
-                                System.Text.RegularExpressions.Regex ReggEx = new System.Text.RegularExpressions.Regex(this.RegularExpressionString);
-                                return ReggEx.Match(this.Text).Success;
+                                System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(this.RegularExpressionString);
+                                return regex.Match(this.Text).Success;
                             }
                     }
                 }
@@ -761,8 +761,8 @@ namespace NorroRix.UserControls
             {
                 try
                 {
-                    System.Text.RegularExpressions.Regex reGex = new System.Text.RegularExpressions.Regex(value);
-                    this._RegExString = reGex.ToString();
+                    System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(value);
+                    this._RegExString = regex.ToString();
                 }
                 catch
                 { }
