@@ -130,7 +130,7 @@ namespace NorroRix.UserControls
 			Stack<TreeNode> nodeParentStack = new Stack<TreeNode>();
 
 			// Start by working with the collection nodes above the copy node.
-			TreeNodeCollection tnc2 = treeTo.Nodes;
+			TreeNodeCollection tncTo = treeTo.Nodes;
 
 			// Load the stack with parents.
 			for (TreeNode tnParent = nodeSelected.Parent; tnParent != null; tnParent = tnParent.Parent)
@@ -144,8 +144,8 @@ namespace NorroRix.UserControls
 				TreeNode nodeParentCurr = nodeParentStack.Pop();
 				if (IsMoveable(nodeParentCurr))
 				{
-					TreeNode tnCurr = tnc2.FindOrCreateNode(nodeParentCurr.Text, nodeParentCurr.Name, nodeParentCurr.Tag);
-					tnc2 = tnCurr.Nodes;
+					TreeNode tnCurr = tncTo.FindOrCreateNode(nodeParentCurr.Text, nodeParentCurr.Name, nodeParentCurr.Tag);
+					tncTo = tnCurr.Nodes;
 				}
 				else
 				{
@@ -155,7 +155,7 @@ namespace NorroRix.UserControls
 
 			if (bReturn)
 			{
-				bReturn = AddNodesAndChildren(tnc2, nodeSelected, bCheckForExpanded, IsMoveable, true);
+				bReturn = AddNodesAndChildren(tncTo, nodeSelected, bCheckForExpanded, IsMoveable, true);
 			}
 			return bReturn;
 		}
@@ -198,7 +198,7 @@ namespace NorroRix.UserControls
                 tnCopyCurr.ForceVisible();
 			}
 
-			if (deleteAfterAdd & success == true)
+			if (deleteAfterAdd && success)
 			{
 				while (tn != null && tn.Nodes.Count == 0)
 				{
